@@ -51,9 +51,10 @@ namespace Ralbetra
                     case PlayerState.attack:
                         // Damage is applied at the end of the attack timer, not when the button is
                         // pressed.
-                        Attack();
+                        Attack(attackDamage);
                         break;
                     case PlayerState.specialAttack:
+                        Attack(specialAttackDamage);
                         break;
                     case PlayerState.defend:
                         // Defence lasts defendAnimationTime seconds, 1.5 by default.
@@ -75,7 +76,7 @@ namespace Ralbetra
             animator.SetBool("attacks", false);
             animator.SetBool("defend", false);
         }
-        public void Attack()
+        public void Attack(int damage)
         {
             if (!myHealthScript.isDead)
             {
@@ -85,7 +86,7 @@ namespace Ralbetra
                 // deal damage to them
                 foreach (var enemy in hitEnemies)
                 {
-                    DamageEnemy(attackDamage, enemy);
+                    DamageEnemy(damage, enemy);
 
                 }
             }
@@ -144,8 +145,7 @@ namespace Ralbetra
                                 currentAnimationTime = attackAnimationTime;
                                 break;
                             case PlayerState.specialAttack:
-                                // A special attack sets the state without a timer, so it ends next
-                                // frame and deals no damage.
+                                currentAnimationTime = specialAttackAnimationTime;
                                 break;
                             case PlayerState.defend:
                                 animator.SetBool("defend", true);
