@@ -44,6 +44,7 @@ public static class Program
     static void Command(string[] words)
     {
         Gamepad pad = words.Length > 1 ? Gamepad.all.FirstOrDefault(p => p.name == words[1]) : null;
+        Button button = words.Length > 1 ? Active().Where(go => go.name == words[1]).Select(go => go.GetComponent<Button>()).FirstOrDefault(b => b != null) : null;
         float value = 0;
         switch (words[0], words.Length)
         {
@@ -57,8 +58,8 @@ public static class Program
                 for (int frame = 0; frame < Math.Round(value * 60) && Engine.running; frame++)
                     Engine.Frame();
                 break;
-            case ("click", 2) when Active().Any(go => go.name == words[1] && go.GetComponent<Button>() != null):
-                Active().First(go => go.name == words[1] && go.GetComponent<Button>() != null).GetComponent<Button>().onClick.Invoke();
+            case ("click", 2) when button != null:
+                button.onClick.Invoke();
                 break;
             case ("show", 1):
                 Console.WriteLine($"scene: {Engine.scene}, state: {Game.s.state}");
