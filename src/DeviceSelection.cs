@@ -136,8 +136,8 @@ namespace Ralbetra
         }
         public void ChangeHoldPhase(InputActionPhase phase)
         {
-            // Confirm input is ignored while the panel is in the middle.
-            if (selectedPlayer != 0)
+            // A press is ignored while the panel is in the middle; a release always ends the hold.
+            if (selectedPlayer != 0 || phase == InputActionPhase.Canceled)
             {
                 Debug.Log(phase);
                 switch (phase)

@@ -106,9 +106,11 @@ public class GameTests
     public void ConfirmAssignsOnlyAfterTwoSecondsOnASide()
     {
         string output = Play("pad A\nstart A 1\nwait 0.1\nconfirm A 1\nwait 1\nshow ConfirmBar\nconfirm A 0\n"
-            + "move A 1\nconfirm A 1\nwait 1.9\nconfirm A 0\nwait 0.1\nshow Player2\n");
+            + "move A 1\nconfirm A 1\nwait 1.9\nconfirm A 0\nwait 0.1\nshow Player2\n"
+            // A hold let go after the stick took the panel back to the middle ends there too.
+            + "confirm A 1\nmove A 0\nmove A -1\nconfirm A 0\nwait 2.1\nmove A 0\nmove A 1\nconfirm A 1\nwait 2.1\nshow Player2\n");
         Assert.Equal(new[] { "0" }, Values(output, "fillAmount"));
-        Assert.Equal(new[] { "null" }, Values(output, "device"));
+        Assert.Equal(new[] { "null", "A" }, Values(output, "device"));
     }
 
     [Fact]
