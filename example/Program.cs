@@ -218,7 +218,7 @@ public static class Program
         health.damageColor = new Color(1, 0, 0);
         var movement = go.AddComponent<PlayerMovement>();
         movement.playerNumber = playerNumber;
-        movement.speed = 0.05f;
+        movement.speed = 3;
         var combat = go.AddComponent<PlayerCombat>();
         combat.attackDamage = 30;
         combat.attackPoint = Make(name + "AttackPoint", go.transform).transform;

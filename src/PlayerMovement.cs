@@ -32,9 +32,8 @@ namespace Ralbetra
         }
         void FixedUpdate()
         {
-            // Moves speed units per physics step at full stick, 15 by default, independent of
-            // fixedDeltaTime.
-            GetComponent<Rigidbody2D>().MovePosition(transform.position + new Vector3(horizontalMovement, 0) * speed);
+            // Moves speed units per second at full stick, 15 by default.
+            GetComponent<Rigidbody2D>().MovePosition(transform.position + new Vector3(horizontalMovement, 0) * speed * Time.deltaTime);
             bool isMoving = Mathf.Abs(horizontalMovement) > 0.01f;
             animator.SetBool("isWalking", isMoving);
             // The footstep audio is muted rather than stopped when idle.
