@@ -28,6 +28,12 @@ namespace Ralbetra
             Game.s.onGameStart.AddListener( Hide );
         }
 
+        void OnDisable()
+        {
+            InputSystem.onDeviceChange -= ChangeDevice;
+            Game.s.onGameStart.RemoveListener( Hide );
+        }
+
         void Hide()
         {
             gameObject.SetActive(false);

@@ -17,5 +17,9 @@ namespace Ralbetra
         {
             gameObject.SetActive(true);
         }
+        void OnDestroy()
+        {
+            Game.s.onGameStart.RemoveListener(OnGameStart);
+        }
     }
 }

@@ -16,5 +16,9 @@ namespace Ralbetra
         {
             gameObject.SetActive(true);
         }
+        void OnDestroy()
+        {
+            Game.s.onPlayerWon.RemoveListener(PlayerWon);
+        }
     }
 }

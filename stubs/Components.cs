@@ -102,6 +102,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => calls.Add(call);
 
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+
         /// <summary>Skips listeners whose object has been destroyed.</summary>
         public void Invoke()
         {

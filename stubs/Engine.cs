@@ -101,6 +101,8 @@ namespace UnityEngine
             activeSelf = value;
             if (!wasActive && activeInHierarchy)
                 Engine.Wake(this);
+            if (wasActive && !activeInHierarchy)
+                Engine.Sleep(this);
         }
 
         /// <summary>
@@ -244,8 +246,15 @@ namespace UnityEngine
                 Wake(go);
         }
 
+        /// <summary>OnDisable while it was shown, then OnDestroy, for each awake component; then its children.</summary>
         static void Remove(GameObject go)
         {
+            foreach (var behaviour in go.GetComponents<MonoBehaviour>().Where(b => b.awake))
+            {
+                if (go.activeInHierarchy)
+                    Call(behaviour, "OnDisable");
+                Call(behaviour, "OnDestroy");
+            }
             go.destroyed = true;
             all.Remove(go);
             foreach (var child in go.transform.children)
@@ -271,6 +280,15 @@ namespace UnityEngine
             }
             foreach (var child in go.transform.children.ToArray())
                 Wake(child.gameObject);
+        }
+
+        /// <summary>OnDisable for each awake component of an object no longer shown, then its shown children.</summary>
+        internal static void Sleep(GameObject go)
+        {
+            foreach (var behaviour in go.GetComponents<MonoBehaviour>().Where(b => b.awake))
+                Call(behaviour, "OnDisable");
+            foreach (var child in go.transform.children.Where(c => c.gameObject.activeSelf).ToArray())
+                Sleep(child.gameObject);
         }
 
         static void Call(MonoBehaviour behaviour, string message)

@@ -94,6 +94,11 @@ namespace UnityEngine.InputSystem
             enabled = true;
         }
 
+        public void Disable()
+        {
+            enabled = false;
+        }
+
         /// <summary>The host presses a control bound to this action; an action not enabled sends nothing.</summary>
         public void Trigger(CallbackContext context)
         {

@@ -171,9 +171,10 @@ public class GameTests
     [Fact]
     public void RetryPlaysAnotherRound()
     {
-        string output = Play(Fight + Approach + Kill + "retry A 1\nwait 1.1\nshow\n" + Select + Approach + Kill + "show\n");
+        // The earlier round's menu no longer hears a pad plugged in.
+        string output = Play(Fight + Approach + Kill + "retry A 1\nwait 1.1\npad C\nwait 0.1\nshow\n" + Select + Approach + Kill + "show\n");
         Assert.Contains("state: DeviceSelection", output);
-        Assert.Equal(2, Count(Lines(output, "active:")[0], "DevicePanel(Clone)"));
+        Assert.Equal(3, Count(Lines(output, "active:")[0], "DevicePanel(Clone)"));
         Assert.Equal(2, Count(output, "Player2 died!"));
         Assert.Contains("state: PlayerWon", Lines(output, "scene:")[1]);
     }
