@@ -20,7 +20,7 @@ namespace Ralbetra
 
         void Awake()
         {
-            // The action is enabled here and handlers are attached once; nothing detaches them.
+            // The action is enabled here and handlers are attached once; OnDestroy detaches them.
             action.performed += OnClick;
             action.canceled += OnRelease;
             action.Enable();
@@ -30,13 +30,12 @@ namespace Ralbetra
 
         void Update() 
         {
+            bool wasFull = confirmTime >= timeToConfirm;
             // If we're holding the button, add to the confirm time, otherwise subtract.
             confirmTime += ( holding ? Time.deltaTime : -Time.deltaTime );
-            // Once the time passes the stored time, press the button for the player.
-            if (confirmTime >= timeToConfirm) 
+            // Once the time passes the stored time, press the button for the player, once per hold.
+            if (confirmTime >= timeToConfirm && !wasFull) 
             {
-                // Invoked every frame while the timer sits at the cap, so a held button clicks
-                // repeatedly.
                 buttonToClick.onClick.Invoke();
             }
 
@@ -44,6 +43,13 @@ namespace Ralbetra
             confirmTime = Mathf.Clamp(confirmTime, 0, timeToConfirm);
             // Set the UI overlay image to represent 0-1 based on the confirm time.
             imageFill.fillAmount = confirmTime / timeToConfirm;
+        }
+
+        void OnDestroy()
+        {
+            action.performed -= OnClick;
+            action.canceled -= OnRelease;
+            action.Disable();
         }
 
         void OnClick(InputAction.CallbackContext context)
