@@ -35,7 +35,7 @@ namespace Ralbetra
         void Start()
         {
             // Pass by a copy.
-            targetPosition = (Vector3)controllerIcon.anchoredPosition;
+            targetPosition = controllerIcon.anchoredPosition;
 
             startColor = arrows[0].color;
             targetColor = startColor;
@@ -74,7 +74,7 @@ namespace Ralbetra
             // At 60 frames per second this is 0.25, so each frame closes a quarter of the
             // remaining gap.
             float lerpVal = 15f * Time.deltaTime;
-            controllerIcon.anchoredPosition = (Vector2)Vector3.Lerp(currentPosition, targetPosition, lerpVal);
+            controllerIcon.anchoredPosition = Vector3.Lerp(currentPosition, targetPosition, lerpVal);
             foreach (var item in arrows)
             {
                 item.color = Color.Lerp(item.color, targetColor, lerpVal);
